@@ -6,10 +6,14 @@ namespace ixvitor.Views
 {
     public partial class MainPage : ContentPage
     {
-        public MainPage()
-        {
-            InitializeComponent();
-        }
+        private BoxView bUserCode;
+        private BoxView bPassword;
+        private Entry txtUser_Code;
+        private Entry txtUser_Password;
+        private Label mLogon;
+        private Label lblLatitude;
+        private Label lblLongitude;
+        private StackLayout activity;
 
         /// <summary>
         /// The layout is built in code, and the controls it assigns must exist before OnLogon runs.

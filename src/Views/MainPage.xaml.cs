@@ -15,6 +15,8 @@ namespace ixvitor.Views
     [Xamarin.Forms.Xaml.XamlFilePath("Views/MainPage.xaml")]
     public partial class MainPage : ContentPage
     {
+        public static ClinetAppInfo clinetAppInfo = new ClinetAppInfo();
+        public static Employee appEmployee;
 
         public MainPage()
         {

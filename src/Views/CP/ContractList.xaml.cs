@@ -1,3 +1,4 @@
+using ixvitor.Models;
 using Newtonsoft.Json;
 using System;
 using System.Collections.ObjectModel;

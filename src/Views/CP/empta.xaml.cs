@@ -1,4 +1,5 @@
 using System;
+using ixvitor.Models;
 using System.Collections.Generic;
 using System.Net.Http;
 using System.Threading.Tasks;

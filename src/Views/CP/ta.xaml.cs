@@ -1,3 +1,4 @@
+using ixvitor.Models;
 using Newtonsoft.Json;
 using System;
 using System.Collections.ObjectModel;
@@ -8,7 +9,6 @@ using ZXing.Net.Mobile.Forms;
 
 namespace ixvitor.Views.CP
 {
-    [XamlFilePath("Views/CP/ta.xaml")]
     public partial class ta : ContentPage
     {
         //عرض قائمة الحضور والغياب
