@@ -3,7 +3,6 @@
 // taps, and shows the screen as text. Program.cs drives it from standard input; the tests drive it
 // the same way.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -150,7 +149,7 @@ namespace Phone
                     text.AppendLine("  " + (name ?? input.Placeholder) + " = " + input.Text);
                     return;
                 case Button button:
-                    text.AppendLine("  " + name + " [" + button.Text?.Trim() + "]" + (button.IsEnabled ? "" : " (disabled)"));
+                    text.AppendLine("  " + (name == null ? "" : name + " ") + "[" + button.Text?.Trim() + "]" + (button.IsEnabled ? "" : " (disabled)"));
                     return;
                 case Picker picker:
                     text.AppendLine("  " + name + ": " + string.Join(" | ", picker.Items.Select((item, i) => i == picker.SelectedIndex ? "[" + item + "]" : item)));
@@ -176,16 +175,12 @@ namespace Phone
         {
             var cell = (ViewCell)list.ItemTemplate.CreateContent();
             cell.BindingContext = item;
-            var texts = new List<string>();
-            void Collect(Element e)
-            {
-                if (e is Label label && !string.IsNullOrWhiteSpace(label.Text))
-                    texts.Add(label.Text.Trim());
-                foreach (var child in ((IElementController)e).LogicalChildren)
-                    Collect(child);
-            }
-            Collect(cell.View);
-            return texts;
+            return Descendants(cell.View).OfType<Label>().Where(label => !string.IsNullOrWhiteSpace(label.Text)).Select(label => label.Text.Trim());
+        }
+
+        static IEnumerable<Element> Descendants(Element element)
+        {
+            return new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(Descendants));
         }
 
         /// <summary>Application.MainPage, and for a flyout page its flyout and detail, down to the page shown.</summary>
@@ -219,7 +214,10 @@ namespace Phone
             }
         }
 
-        /// <summary>A field of the page shown (looked at first) or of the flyout page.</summary>
+        /// <summary>
+        /// A field of the page shown (looked at first) or of the flyout page; a button that has no
+        /// field is found by its text, as a person reads it.
+        /// </summary>
         Element Find(string name)
         {
             foreach (var page in OnScreen().Reverse())
@@ -228,7 +226,8 @@ namespace Phone
                 if (field?.GetValue(page) is Element element)
                     return element;
             }
-            return null;
+            return OnScreen().OfType<ContentPage>().SelectMany(page => Descendants(page.Content))
+                .OfType<Button>().FirstOrDefault(button => button.IsVisible && button.Text?.Trim() == name);
         }
 
         Dictionary<Element, string> Names()

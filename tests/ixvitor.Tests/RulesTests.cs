@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Http;
 using System.Threading.Tasks;
 using ixvitor.Databases;
 using ixvitor.Models;
@@ -52,6 +54,73 @@ namespace ixvitor.Tests
             finally
             {
                 Environment.SetEnvironmentVariable("GPS_LOCATION", saved);
+            }
+        }
+
+        [Fact]
+        public async Task StoredUserWhoseSignInFailsIsForgotten()
+        {
+            using (var session = new Session())
+            {
+                session.SignIn("1001", "1111");
+                session.Call("EmpActivate", "empCode=1001&Job=1&Active=Yes&Password=5555&salary=10");
+                Assert.StartsWith("== MainPage", session.Restart());
+                Assert.Equal(new[] { "تنبيه ! | البيانات المدخلة غير صحيحه  ." }, session.Phone.TakeAlerts());
+                Assert.Empty(await App.DBemac.GetsCurrentEmployee());
+            }
+        }
+
+        [Fact]
+        public void CheckInNeedsAFixAndAScannedCode()
+        {
+            using (var session = new Session(""))
+            {
+                session.SignIn("1001", "1111");
+                Assert.Contains("ButtonScan [Scaan] (disabled)", session.Run("item ListViewMenu 0"));
+                Assert.Equal(new[] { "Location | الموقع فارغ" }, session.Phone.TakeAlerts());
+
+                Environment.SetEnvironmentVariable("GPS_LOCATION", Session.Site1);
+                session.Run("item ListViewMenu 1", "item ListViewMenu 0");
+                Console.SetIn(new StringReader("\n"));
+                Assert.Contains("== empta", session.Run("tap ButtonScan"));
+                Assert.Empty(session.Phone.TakeAlerts());
+                Assert.Equal("[]", session.Call("Attendance_Today", ""));
+            }
+        }
+
+        [Fact]
+        public void PagesSayWhenTheServiceCannotBeReached()
+        {
+            using (var session = new Session())
+            {
+                session.SignIn("1001", "1111");
+                HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:9");
+                session.Run("item ListViewMenu 1");
+                Assert.Equal(new[] { "تنبيه ! | لا يوجد اتصال ." }, session.Phone.TakeAlerts());
+            }
+        }
+
+        [Fact]
+        public void RegistrationSendsOnlyAFullForm()
+        {
+            using (var session = new Session())
+            {
+                session.SignIn("2001", "2222");
+                session.Run("item ListViewMenu 1", "type EmpCivilId 290010112345", "type EmpName علي", "type EmpNationality كويتي",
+                    "type EmpJob عامل", "type Empphone 1234567", "tap ButtonSave", "type EmpName  ", "type Empphone 99887766", "tap ButtonSave");
+                Assert.Empty(session.Phone.TakeAlerts());
+                Assert.DoesNotContain("290010112345", session.Call("EmpList", ""));
+            }
+        }
+
+        [Fact]
+        public void ActivationKeepsTheJobWhenNoneIsPicked()
+        {
+            using (var session = new Session())
+            {
+                session.SignIn("3001", "3333");
+                session.Run("item ListViewMenu 2", "item EmpList 0", "pick PickerStatus 1", "type Password 4321", "tap حفظ");
+                Assert.Contains("\"Emp_Code\":1002,\"Emp_Name\":\"خالد العامل\",\"Job_Code\":1,", session.Call("EmpList", ""));
             }
         }
     }

@@ -105,9 +105,9 @@ namespace ixvitor.Views.CP
                     }
                 case 9:
                     {
-                        System.Diagnostics.Process.GetCurrentProcess().CloseMainWindow();
+                        Application.Current.Quit();
 
-                        break;
+                        return;
                     }
 
             }
@@ -121,9 +121,7 @@ namespace ixvitor.Views.CP
             }
             else
             {
-                // Ids 1 to 7 always add a page just above, so this lookup finds one; id 9 adds
-                // nothing, so if closing the main window returns, this indexer throws
-                // KeyNotFoundException.
+                // Ids 1 to 7 always add a page just above, so this lookup finds one.
                 var newPage = MenuPages[id];
 
                 if (newPage != null)

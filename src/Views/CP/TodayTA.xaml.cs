@@ -105,7 +105,7 @@ namespace ixvitor.Views.CP
                     {
                         if (currEmployee.Emp_Code > 0)
                         {
-                            show_taEmps = new ObservableCollection<Attendance_Details>(from c in show_tas where c.Client_Emp_Code == currEmployee.Emp_Code select c);
+                            show_taEmps = new ObservableCollection<Attendance_Details>(from c in show_tas where c.Forman == currEmployee.Emp_Code select c);
                         }
                         else
                         {
