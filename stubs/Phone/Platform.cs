@@ -20,7 +20,6 @@ namespace Phone
     sealed class MainThread : SynchronizationContext, IObserver<DiagnosticListener>, IObserver<System.Collections.Generic.KeyValuePair<string, object>>
     {
         readonly BlockingCollection<(SendOrPostCallback Work, object State)> queue = new BlockingCollection<(SendOrPostCallback, object)>();
-        readonly Action afterEach;
         readonly IDisposable listeners;
         int asyncVoidInFlight;
         int httpInFlight;
@@ -28,7 +27,6 @@ namespace Phone
 
         public MainThread(Action afterEach, Action<Exception> crashed)
         {
-            this.afterEach = afterEach;
             listeners = DiagnosticListener.AllListeners.Subscribe(this);
             Thread = new Thread(() =>
             {

@@ -92,7 +92,7 @@ namespace ixvitor.Tests
                 Assert.Contains("ناصر المشرف", screen);
                 Assert.Contains("  1\n", screen);
                 string code = screen.Split('\n').Single(line => line.Contains("qcode: barcode")).Split(' ').Last();
-                Assert.Contains("\"Code\":\"" + code + "\"", session.Call("GetCode", "forman_code=2001&Latitude=29.3375&Longitude=47.94"));
+                Assert.Equal(session.Code(2001, Session.Site1), code);
             }
             using (var session = new Session(Session.Away))
             {
@@ -107,7 +107,7 @@ namespace ixvitor.Tests
         {
             using (var session = new Session())
             {
-                string code = Newtonsoft.Json.Linq.JArray.Parse(session.Call("GetCode", "forman_code=2001&Latitude=29.3375&Longitude=47.94"))[0]["Code"].ToString();
+                string code = session.Code(2001, Session.Site1);
                 session.SignIn("1001", "1111");
                 string screen = session.Run("item ListViewMenu 0");
                 Assert.Contains("مشروع الشويخ", screen);

@@ -71,13 +71,22 @@ namespace ixvitor.Tests
             return new HttpClient().GetStringAsync("http://api.example/WebService.asmx/" + method + "?CallerPassword=CALLER_PASSWORD&" + query).Result;
         }
 
+        /// <summary>The code the supervisor shows at the site today.</summary>
+        public string Code(int supervisor, string site)
+        {
+            return Newtonsoft.Json.Linq.JArray.Parse(Call("GetCode", "forman_code=" + supervisor + Place(site)))[0]["Code"].ToString();
+        }
+
         /// <summary>Checks the worker in at a site with the code its supervisor shows there today.</summary>
         public void CheckIn(int worker, int supervisor, string site)
         {
+            Assert.Contains("\"ID\":0", Call("tain", "UserCode=" + worker + "&qrcode=" + Code(supervisor, site) + Place(site)));
+        }
+
+        static string Place(string site)
+        {
             string[] position = site.Split(',');
-            string place = "&Latitude=" + position[0] + "&Longitude=" + position[1];
-            string code = Newtonsoft.Json.Linq.JArray.Parse(Call("GetCode", "forman_code=" + supervisor + place))[0]["Code"].ToString();
-            Assert.Contains("\"ID\":0", Call("tain", "UserCode=" + worker + "&qrcode=" + code + place));
+            return "&Latitude=" + position[0] + "&Longitude=" + position[1];
         }
 
         public void Dispose()
