@@ -19,6 +19,7 @@ namespace Phone
     {
         readonly MainThread main;
         readonly List<string> alerts = new List<string>();
+        List<Page> shown = new List<Page>();
         volatile bool stopped;
 
         /// <param name="quit">What ending the app does (Application.Quit).</param>
@@ -204,14 +205,21 @@ namespace Phone
             return pages;
         }
 
-        /// <summary>A page put on screen is enabled and appears, as a platform does after each piece of work.</summary>
+        /// <summary>
+        /// A page taken off screen disappears, and a page put on screen is enabled and appears, as a
+        /// platform does after each piece of work.
+        /// </summary>
         void ShowPages()
         {
-            foreach (var page in OnScreen())
+            var now = OnScreen().ToList();
+            foreach (var page in shown.Except(now))
+                page.SendDisappearing();
+            foreach (var page in now)
             {
                 page.IsPlatformEnabled = true;
                 page.SendAppearing();
             }
+            shown = now;
         }
 
         /// <summary>
