@@ -182,7 +182,12 @@ namespace ixvitor.Tests
                 Assert.Empty(session.Phone.TakeAlerts());
                 Assert.DoesNotContain("علي", session.Call("EmpList", ""));
 
-                string screen = session.Run("type EmpCivilId 290010112345", "tap ButtonSave");
+                session.Reach(false);
+                Assert.Contains("== EmpRegistering", session.Run("type EmpCivilId 290010112345", "tap ButtonSave"));
+                Assert.Equal(new[] { "تنبيه ! | لا يوجد اتصال بالانتدنت حاول مرة اخري  ." }, session.Phone.TakeAlerts());
+                session.Reach(true);
+
+                string screen = session.Run("tap ButtonSave");
                 Assert.Equal(new[] { "تم اضافة العامل   | الاتصال مع المسئول للتفعيل" }, session.Phone.TakeAlerts());
                 Assert.Contains("== formanBarcode", screen);
                 Assert.Contains("\"Emp_Code\":1003,\"Emp_Name\":\"علي\"", session.Call("EmpList", ""));
@@ -218,13 +223,13 @@ namespace ixvitor.Tests
                 Assert.Contains("== EmployeeDetails", details);
                 Assert.Contains("خالد العامل", details);
 
-                string list = session.Run("pick PickerJob 1", "type Day_Salary 12", "pick PickerStatus 1", "type Password 4321", "tap حفظ");
+                string list = session.Run("pick PickerJob 1", "type Day_Salary 12", "pick PickerStatus 1", "type Password 12#34", "tap حفظ");
                 Assert.Equal(new[] { "حفظ البيانات ! | تم حفظ البيانات ." }, session.Phone.TakeAlerts());
                 Assert.Contains("== EmployeeUpdate", list);
-                Assert.Contains("\"Emp_Code\":1002,\"Emp_Name\":\"خالد العامل\",\"Job_Code\":2,\"JobDescription\":\"مشرف\",\"Password\":\"4321\",\"AppAccess\":\"Yes\"", session.Call("EmpList", ""));
+                Assert.Contains("\"Emp_Code\":1002,\"Emp_Name\":\"خالد العامل\",\"Job_Code\":2,\"JobDescription\":\"مشرف\",\"Password\":\"12#34\",\"AppAccess\":\"Yes\"", session.Call("EmpList", ""));
 
                 session.Run("item ListViewMenu 4");
-                Assert.Contains("== MyControlPanel", session.SignIn("1002", "4321"));
+                Assert.Contains("== MyControlPanel", session.SignIn("1002", "12#34"));
             }
         }
 

@@ -94,7 +94,7 @@ namespace ixvitor.Tests
             using (var session = new Session())
             {
                 session.SignIn("1001", "1111");
-                HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:9");
+                session.Reach(false);
                 session.Run("item ListViewMenu 1");
                 Assert.Equal(new[] { "تنبيه ! | لا يوجد اتصال ." }, session.Phone.TakeAlerts());
             }

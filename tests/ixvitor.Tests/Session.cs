@@ -50,6 +50,12 @@ namespace ixvitor.Tests
             return Run("type txtUser_Code " + code, "type txtUser_Password " + password, "tap mLogon");
         }
 
+        /// <summary>Cuts the phone off from the service, as when the network is down, or joins it again.</summary>
+        public void Reach(bool service)
+        {
+            HttpClient.DefaultProxy = new WebProxy(service ? this.service.Urls.First() : "http://127.0.0.1:9");
+        }
+
         /// <summary>The app started again on the same phone.</summary>
         public string Restart()
         {

@@ -45,7 +45,7 @@ namespace ixvitor.Views.CP
 
             catch (Exception)
             {
-                
+                activity.IsVisible = false;
             await DisplayAlert("تنبيه !", "لا يوجد اتصال .", "تم");
             }
 

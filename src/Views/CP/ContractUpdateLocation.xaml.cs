@@ -60,6 +60,7 @@ namespace ixvitor.Views.CP
                     uri += $"&Longitude={CurrentLongitude.Text}";
                 HttpClient client = new HttpClient();
                 HttpResponseMessage response = await client.GetAsync(uri);
+                response.EnsureSuccessStatusCode();
                 if (response.IsSuccessStatusCode)
                 {
                     activity.IsVisible = false;
@@ -79,6 +80,7 @@ namespace ixvitor.Views.CP
             catch (Exception ex)
             {
                 string tt = ex.Message;
+                activity.IsVisible = false;
                 await DisplayAlert("تنبيه !", "لا يوجد اتصال .", "تم");
 
             }

@@ -21,7 +21,7 @@ namespace ixvitor.Views.CP
         [Obsolete]
         async void ButtonSave_Clicked(object sender, EventArgs e)
         {
-            WebResalt webResalt = new WebResalt();
+            WebResalt webResalt = new WebResalt { ID = -1, Mesage = "لا يوجد اتصال بالانتدنت حاول مرة اخري  ." };
 
             if (EmpCivilId.Text?.Length != 12)
             {
@@ -69,6 +69,7 @@ namespace ixvitor.Views.CP
             catch
             {
                 await DisplayAlert("تنبيه !", "لا يوجد اتصال بالانتدنت حاول مرة اخري  .", "تم");
+                return;
             }
             if (webResalt.ID == 0)
             {

@@ -53,7 +53,7 @@ namespace ixvitor.Views.CP
                     PickerJob.ItemsSource = curr_Jobs;
                     PickerJob.SelectedItem = curr_Jobs[0].Description;
                     PickerJob.SelectedIndex = curr_Jobs[0].Job_Code;
-                    PickerJob.SelectedItem = curr_Employee.Job_Code;
+                    PickerJob.SelectedItem = curr_Jobs.Find(j => j.Job_Code == curr_Employee.Job_Code);
                 }
             }
             catch
@@ -67,7 +67,7 @@ namespace ixvitor.Views.CP
         {
             Emp_Name.Text = curr_Employee.Emp_Name;
             remark.Text = curr_Employee.remark;
-            PickerJob.SelectedItem = curr_Employee.Job_Code;
+            PickerJob.SelectedItem = curr_Jobs.Find(j => j.Job_Code == curr_Employee.Job_Code);
             PickerJob.Title = curr_Employee.JobDescription;
             if (curr_Employee.AppAccess == "Yes")
             {
@@ -128,8 +128,8 @@ namespace ixvitor.Views.CP
                 {
                     uri += "&Active=No";
                 }
-                uri += "&Password=" + Password.Text +
-                                  "&salary=" + Day_Salary.Text;
+                uri += "&Password=" + Uri.EscapeDataString(Password.Text ?? string.Empty) +
+                                  "&salary=" + Uri.EscapeDataString(Day_Salary.Text ?? string.Empty);
 
                 var httpClient = new HttpClient();
 

@@ -51,6 +51,7 @@ namespace ixvitor.Views.CP
             }
             catch
             {
+                activity.IsVisible = false;
                 await DisplayAlert("تنبيه !", "لا يوجد اتصال .", "تم");
             }
         }
