@@ -139,6 +139,12 @@ namespace ixvitor.Views
                 }
 
              }
+            catch (HttpRequestException)
+            {
+                mLogon.IsEnabled = true;
+                activity.IsVisible = false;
+                await DisplayAlert("تنبيه !", "لا يوجد اتصال .", "تم");
+            }
             catch (Exception)
             {
                 mLogon.IsEnabled = true;

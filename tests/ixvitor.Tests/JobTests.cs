@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -93,12 +94,22 @@ namespace ixvitor.Tests
                 Assert.Contains("  1\n", screen);
                 string code = screen.Split('\n').Single(line => line.Contains("qcode: barcode")).Split(' ').Last();
                 Assert.Equal(session.Code(2001, Session.Site1), code);
+
+                session.Reach(false);
+                session.Run("item ListViewMenu 1", "item ListViewMenu 0");
+                Assert.Equal(new[] { "تنبيه ! | لا يوجد اتصال بالانتدنت حاول مرة اخري  ." }, session.Phone.TakeAlerts());
             }
             using (var session = new Session(Session.Away))
             {
                 session.SignIn("2001", "2222");
                 Assert.DoesNotContain("qcode", session.Run("item ListViewMenu 0"));
                 Assert.Contains("تنبيه ! | لم يتم التعرف علي مشروع الموقع الحالي  .", session.Phone.TakeAlerts());
+
+                // The code is asked again every 15 seconds while the page is shown, and no more once it is left.
+                session.Run("item ListViewMenu 1");
+                Thread.Sleep(TimeSpan.FromSeconds(16));
+                session.Phone.WaitIdle();
+                Assert.Empty(session.Phone.TakeAlerts());
             }
         }
 

@@ -62,6 +62,7 @@ namespace ixvitor.Views.CP
             }
             catch
             {
+                activity.IsVisible = false;
                 await DisplayAlert("تنبيه !", "لا يوجد اتصال .", "تم");
             }
 

@@ -93,13 +93,13 @@ namespace ixvitor.Views.CP
             }
             catch
             {
-
+                await DisplayAlert("تنبيه !", "لا يوجد اتصال بالانتدنت حاول مرة اخري  .", "تم");
             }
         }
 
         async void ButtonScan_Clicked(object sender, EventArgs e)
         {
-            WebResalt webResalt = new WebResalt();
+            WebResalt webResalt = new WebResalt { ID = -1, Mesage = "لا يوجد اتصال بالانتدنت حاول مرة اخري  ." };
             try
             {
                 var qrcodetext = await DependencyService.Get<ixvitor.interfaces.IQrScanningService>().ScanAsync();
@@ -175,6 +175,7 @@ namespace ixvitor.Views.CP
             catch
             {
                 qcode.IsVisible = false;
+                await DisplayAlert("تنبيه !", "لا يوجد اتصال بالانتدنت حاول مرة اخري  .", "تم");
             }
         }
         [Obsolete]

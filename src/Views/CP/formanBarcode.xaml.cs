@@ -3,6 +3,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
+using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -14,6 +15,7 @@ namespace ixvitor.Views.CP
     public partial class formanBarcode : ContentPage
     {
         QRcode thisQRcode;
+        CancellationTokenSource timer;
         public formanBarcode()
         {
             InitializeComponent();
@@ -24,12 +26,21 @@ namespace ixvitor.Views.CP
         {
             base.OnAppearing();
             QrCode();
+            var stop = timer = new CancellationTokenSource();
             Device.StartTimer(TimeSpan.FromSeconds(15), () =>
                     {
+                        if (stop.IsCancellationRequested)
+                            return false;
                         QrCode();
 
                         return true; // True = Repeat again, False = Stop the timer
                     });
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            timer?.Cancel();
         }
         private async void QrCode()
         {
@@ -89,6 +100,7 @@ namespace ixvitor.Views.CP
             }
             catch
             {
+                await DisplayAlert("تنبيه !", "لا يوجد اتصال بالانتدنت حاول مرة اخري  .", "تم");
             }
         }
     }

@@ -59,6 +59,7 @@ namespace ixvitor.Views.CP
             catch
             {
                 //no connection
+                activity.IsVisible = false;
                 await DisplayAlert("تنبيه !", "لا يوجد اتصال .", "تم");
             }
         }
