@@ -22,7 +22,7 @@ namespace ixvitor.Databases
         }
 
 
-        public Task<int> SaveLogingsync(Employee employee)
+        public Task<int> SaveLoginAsync(Employee employee)
         {                   
             // Each call adds a new row; calling it twice without deleting leaves two employees
             // stored.

@@ -16,7 +16,7 @@ namespace ixvitor.Models
         public string Latitude { get; set; }
         public string Longitude { get; set; }
         public string DisplayAlertTitle { get; set; }
-        public string DisplayAlertMassage { get; set; }
+        public string DisplayAlertMessage { get; set; }
 
         public async Task GetLocation()
         {
@@ -63,25 +63,25 @@ namespace ixvitor.Models
                 else
                 {
                     DisplayAlertTitle = "Location";
-                    DisplayAlertMassage = "الموقع فارغ";
+                    DisplayAlertMessage = "الموقع فارغ";
                 }
             }
             catch (FeatureNotSupportedException fnsEx)
             {
                 DisplayAlertTitle = "Faild1";
-                DisplayAlertMassage = fnsEx.Message;
+                DisplayAlertMessage = fnsEx.Message;
             }
             catch (PermissionException pEx)
             {
                 DisplayAlertTitle = "Faild2";
-                DisplayAlertMassage = pEx.Message;
+                DisplayAlertMessage = pEx.Message;
             }
             catch (Exception ex)
             {
                 // Any other failure lands here, including the 10 second timeout if it surfaces as
                 // an exception.
                 DisplayAlertTitle = "خدمة الموقع";
-                DisplayAlertMassage = ex.Message;
+                DisplayAlertMessage = ex.Message;
             }
         }
     }

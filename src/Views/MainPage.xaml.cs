@@ -101,7 +101,7 @@ namespace ixvitor.Views
                         }
                         await App.DBemac.GetsCurrentEmployee();
                         await App.DBemac.DeleteLoginAsync( appEmployee);
-                        await App.DBemac.SaveLogingsync(appEmployee);
+                        await App.DBemac.SaveLoginAsync(appEmployee);
                         switch (appEmployee.User_Group)
                         {
                             case "No":

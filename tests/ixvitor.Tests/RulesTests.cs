@@ -22,7 +22,7 @@ namespace ixvitor.Tests
             var employee = new Employee { Emp_Code = 1001, Password = "1111", User_Group = "No" };
 
             await db.DeleteLoginAsync(employee);
-            await db.SaveLogingsync(employee);
+            await db.SaveLoginAsync(employee);
             var stored = await db.GetsCurrentEmployee();
             Assert.Single(stored);
             Assert.Equal(1001, stored[0].Emp_Code);

@@ -42,7 +42,7 @@ namespace ixvitor.Views.CP
                 }
                 else
                 {
-                    await DisplayAlert(currentLocation.DisplayAlertTitle, currentLocation.DisplayAlertMassage, "OK");
+                    await DisplayAlert(currentLocation.DisplayAlertTitle, currentLocation.DisplayAlertMessage, "OK");
                     ButtonSave.IsEnabled = false;
                 }
             }

@@ -58,8 +58,8 @@ namespace ixvitor.Views.CP
 
                 if (response.IsSuccessStatusCode)
                 {
-                    var dataOfficeEquipment = await response.Content.ReadAsStringAsync();
-                    var resalt = Newtonsoft.Json.JsonConvert.DeserializeObject<List<WebResalt>>(dataOfficeEquipment);
+                    var content = await response.Content.ReadAsStringAsync();
+                    var resalt = Newtonsoft.Json.JsonConvert.DeserializeObject<List<WebResalt>>(content);
                     if (resalt.Count > 0)
                     {
                         webResalt = resalt[0];

@@ -20,14 +20,14 @@ namespace ixvitor.Views.CP
             InitializeComponent();
 
             curr_Employee = thisEmployee;
-            GetDataStsatus();
+            GetDataStatus();
             GetJobs();
             }
         protected override void OnAppearing()
         {
             base.OnAppearing();
 
-            DalaBindShow();
+            DataBindShow();
         }
         async void GetJobs()
         {
@@ -63,7 +63,7 @@ namespace ixvitor.Views.CP
             activity.IsVisible = false;
         }
 
-        void DalaBindShow()
+        void DataBindShow()
         {
             Emp_Name.Text = curr_Employee.Emp_Name;
             remark.Text = curr_Employee.remark;
@@ -82,7 +82,7 @@ namespace ixvitor.Views.CP
             Day_Salary.Text = curr_Employee.Day_Salary;
             Password.Text = curr_Employee.Password;
         }
-        void GetDataStsatus()
+        void GetDataStatus()
         {
 
 

@@ -27,7 +27,7 @@ namespace ixvitor.Views.CP
             InitializeComponent();
             NavigationPage.SetHasNavigationBar(this, true);
             msrun = false;
-            GetDataStsatus();
+            GetDataStatus();
             GetData();
         }
         async void GetData()
@@ -46,7 +46,7 @@ namespace ixvitor.Views.CP
                     var content = await response.Content.ReadAsStringAsync();
                     curr_Employee = JsonConvert.DeserializeObject<ObservableCollection<Employee>>(content);
                     msrun = true;
-                    DalaBindShow();
+                    DataBindShow();
                 }
             }
             catch
@@ -55,7 +55,7 @@ namespace ixvitor.Views.CP
                 await DisplayAlert("تنبيه !", "لا يوجد اتصال .", "تم");
             }
         }
-        private void DalaBindShow()
+        private void DataBindShow()
         {
             ObservableCollection<Employee> PickerStatusF = new ObservableCollection<Employee>();
             ObservableCollection<Employee> item = new ObservableCollection<Employee>();
@@ -96,7 +96,7 @@ namespace ixvitor.Views.CP
 
 
         }
-        void GetDataStsatus()
+        void GetDataStatus()
         {
             mystatus = new List<Status> { };
             Status ST = new Status();
@@ -127,7 +127,7 @@ namespace ixvitor.Views.CP
 
         private void msearsh_TextChanged(object sender, TextChangedEventArgs e)
         {
-            DalaBindShow();
+            DataBindShow();
         }
 
         private void EmpList_ItemTapped(object sender, ItemTappedEventArgs e)
@@ -152,7 +152,7 @@ namespace ixvitor.Views.CP
         {
             if (PickerStatus.SelectedIndex >= 0)
             {
-                DalaBindShow();
+                DataBindShow();
             }
         }
     }

@@ -18,9 +18,9 @@ namespace ixvitor.Views.CP
         internal static Employee Current_employee;
         MainPage RootPage => Application.Current.MainPage as MainPage;
         Dictionary<int, NavigationPage> MenuPages = new Dictionary<int, NavigationPage>();
-        public MyControlPanel(Employee myuserslg)
+        public MyControlPanel(Employee employee)
         {
-            Current_employee = myuserslg;
+            Current_employee = employee;
             InitializeComponent();
             NavigationPage.SetHasNavigationBar(this, true);
             C_UserName.Text = Current_employee.Emp_Name;

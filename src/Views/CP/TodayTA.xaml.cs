@@ -57,7 +57,7 @@ namespace ixvitor.Views.CP
                 {
                     activity.IsVisible = false;
                     curr_ta = JsonConvert.DeserializeObject<ObservableCollection<Attendance_Details>>(await response.Content.ReadAsStringAsync());
-                    DalaBindShow();
+                    DataBindShow();
                 }
             }
             catch
@@ -69,7 +69,7 @@ namespace ixvitor.Views.CP
           
         }
 
-        private void DalaBindShow()
+        private void DataBindShow()
         {
             if (curr_ta.Count != 0)
             {
@@ -245,7 +245,7 @@ namespace ixvitor.Views.CP
                forman.ItemsSource = myemployees;
                forman.SelectedItem = myemployees[0].Emp_Name;
                forman.SelectedIndex = myemployees[0].Emp_Code;
-               DalaBindShow();
+               DataBindShow();
 
             }
             catch
@@ -263,7 +263,7 @@ namespace ixvitor.Views.CP
             if (curr_ta.Count > 0)
             {
                 GetFormanData();
-                DalaBindShow();
+                DataBindShow();
             }
         }
 
@@ -271,7 +271,7 @@ namespace ixvitor.Views.CP
         {
             if (curr_ta.Count > 0)
             {
-                DalaBindShow();
+                DataBindShow();
             }
 
         }

@@ -53,7 +53,7 @@ namespace ixvitor.Views.CP
                 }
                 else
                 {
-                    await DisplayAlert(currentLocation.DisplayAlertTitle, currentLocation.DisplayAlertMassage, "OK");
+                    await DisplayAlert(currentLocation.DisplayAlertTitle, currentLocation.DisplayAlertMessage, "OK");
                     return;
                 }
                 string url = "http://attendance.example/WebService.asmx/GetLocationForContract?CallerPassword=" + MainPage.clinetAppInfo.CallerPassword;
@@ -125,7 +125,7 @@ namespace ixvitor.Views.CP
                     }
                     else
                     {
-                        await DisplayAlert(currentLocation.DisplayAlertTitle, currentLocation.DisplayAlertMassage, "OK");
+                        await DisplayAlert(currentLocation.DisplayAlertTitle, currentLocation.DisplayAlertMessage, "OK");
                         return;
                     }
 
@@ -197,7 +197,7 @@ namespace ixvitor.Views.CP
                 }
                 else
                 {
-                    await DisplayAlert(currentLocation.DisplayAlertTitle, currentLocation.DisplayAlertMassage, "OK");
+                    await DisplayAlert(currentLocation.DisplayAlertTitle, currentLocation.DisplayAlertMessage, "OK");
                     return;
                 }
 

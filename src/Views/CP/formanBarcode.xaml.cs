@@ -68,7 +68,7 @@ namespace ixvitor.Views.CP
                         return;
                     }
                 }
-                else { await DisplayAlert(location.DisplayAlertTitle, location.DisplayAlertMassage, "OK"); return; }
+                else { await DisplayAlert(location.DisplayAlertTitle, location.DisplayAlertMessage, "OK"); return; }
                 string url = "http://service.example/WebService.asmx/GetCode?CallerPassword=" + MainPage.clinetAppInfo.CallerPassword;
                 url += "&forman_code=" + MainPage.appEmployee.Emp_Code.ToString();
                 url += "&Latitude=" + location.Latitude;
