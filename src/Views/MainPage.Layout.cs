@@ -1,6 +1,5 @@
 using System;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace ixvitor.Views
 {
@@ -282,7 +281,7 @@ namespace ixvitor.Views
 
         private static ImageSource LoadImage(string resource)
         {
-            return (ImageSource)((IMarkupExtension)new ImageResourceExtension { Source = resource }).ProvideValue(null);
+            return (ImageSource)new ImageResourceExtension { Source = resource }.ProvideValue(null);
         }
 
         /// <summary>

@@ -12,7 +12,6 @@ using ixvitor.Views.CP;
 
 namespace ixvitor.Views
 {
-    [Xamarin.Forms.Xaml.XamlFilePath("Views/MainPage.xaml")]
     public partial class MainPage : ContentPage
     {
         public static ClinetAppInfo clinetAppInfo = new ClinetAppInfo();
@@ -32,8 +31,7 @@ namespace ixvitor.Views
 
         private async void GetLocalUser()
         {
-            List<Employee> mEmployee = new List<Employee>();
-            mEmployee = await App.DBemac.GetsCurrentEmployee();
+            List<Employee> mEmployee = await App.DBemac.GetsCurrentEmployee();
             if (mEmployee.Count.Equals(0))
                 return;
             txtUser_Code.Text = mEmployee[0].Emp_Code.ToString();

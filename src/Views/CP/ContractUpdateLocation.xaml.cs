@@ -77,9 +77,8 @@ namespace ixvitor.Views.CP
                         await DisplayAlert("تنبيه !", "لا يوجد اتصال .", "تم");
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string tt = ex.Message;
                 activity.IsVisible = false;
                 await DisplayAlert("تنبيه !", "لا يوجد اتصال .", "تم");
 

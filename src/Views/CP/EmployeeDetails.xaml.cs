@@ -88,7 +88,6 @@ namespace ixvitor.Views.CP
 
             mystatus = new List<Status>();
             Status mystat = new Status();
-            mystat = new Status();
             mystat.Description = "لا";
             mystat.id = 0;
             mystatus.Add(mystat);

@@ -100,7 +100,6 @@ namespace ixvitor.Views.CP
         {
             mystatus = new List<Status> { };
             Status ST = new Status();
-            ST = new Status();
             ST.Description = "لا";
             ST.id = 0;
             mystatus.Add(ST);
@@ -135,7 +134,6 @@ namespace ixvitor.Views.CP
             try
             {
                 var c = (Employee)e.Item;
-                Employee curr_Employee = new Employee();
                 Xamarin.Forms.Application.Current.MainPage = new MyControlPanel(MyControlPanel.Current_employee)
                 {
                     Detail = new NavigationPage(new EmployeeDetails(c))

@@ -37,16 +37,16 @@ namespace ixvitor.Views.CP
                 // one.
                 case 1:
                     {
-                        if (MenuPages.ContainsKey(1))
-                            MenuPages.Remove(1);
+                        if (MenuPages.ContainsKey(id))
+                            MenuPages.Remove(id);
                         MenuPages.Add(id, new NavigationPage(new formanBarcode()));
 
                         break;
                     }
                 case 2:
                     {
-                        if (MenuPages.ContainsKey(2))
-                            MenuPages.Remove(2);
+                        if (MenuPages.ContainsKey(id))
+                            MenuPages.Remove(id);
                         MenuPages.Add(id, new NavigationPage(new empta()));
 
                         break;
@@ -54,8 +54,8 @@ namespace ixvitor.Views.CP
                 case 3:
                     {
 
-                        if (MenuPages.ContainsKey(3))
-                            MenuPages.Remove(3);
+                        if (MenuPages.ContainsKey(id))
+                            MenuPages.Remove(id);
                         MenuPages.Add(id, new NavigationPage(new EmpRegistering()));
 
                         break;
@@ -63,8 +63,8 @@ namespace ixvitor.Views.CP
                 case 4:
                     {
 
-                        if (MenuPages.ContainsKey(4))
-                            MenuPages.Remove(4);
+                        if (MenuPages.ContainsKey(id))
+                            MenuPages.Remove(id);
                         MenuPages.Add(id, new NavigationPage(new TodayTA()));
 
                         break;
@@ -72,8 +72,8 @@ namespace ixvitor.Views.CP
                 case 5:
                     {
 
-                        if (MenuPages.ContainsKey(5))
-                            MenuPages.Remove(5);
+                        if (MenuPages.ContainsKey(id))
+                            MenuPages.Remove(id);
                         MenuPages.Add(id, new NavigationPage(new ta()));
 
                         break;
@@ -81,8 +81,8 @@ namespace ixvitor.Views.CP
                 case 6:
                     {
 
-                        if (MenuPages.ContainsKey(6))
-                            MenuPages.Remove(6);
+                        if (MenuPages.ContainsKey(id))
+                            MenuPages.Remove(id);
                         MenuPages.Add(id, new NavigationPage(new EmployeeUpdate()));
 
                         break;
@@ -90,16 +90,16 @@ namespace ixvitor.Views.CP
                 case 7:
                     {
 
-                        if (MenuPages.ContainsKey(7))
-                            MenuPages.Remove(7);
+                        if (MenuPages.ContainsKey(id))
+                            MenuPages.Remove(id);
                         MenuPages.Add(id, new NavigationPage(new ContractList()));
 
                         break;
                     }
                 case 8:
                     {
-                        if (MenuPages.ContainsKey(8))
-                            MenuPages.Remove(8);
+                        if (MenuPages.ContainsKey(id))
+                            MenuPages.Remove(id);
 
                         break;
                     }

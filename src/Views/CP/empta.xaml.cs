@@ -225,8 +225,7 @@ namespace ixvitor.Views.CP
                     List<WebResalt> resalt = JsonConvert.DeserializeObject<List<WebResalt>>(content);
                     if (resalt.Count > 0)
                     {
-                        WebResalt webResalt = new WebResalt();
-                        webResalt = resalt[0];
+                        WebResalt webResalt = resalt[0];
                         if (webResalt.ID == 0)
                         {
                             var masterPage = Application.Current.MainPage as MasterDetailPage;
